@@ -1,6 +1,6 @@
 using System;
 
-using Manto;
+using static Cvb.Manto;
 using Evtetix.Cvb;
 
 
