@@ -128,12 +128,15 @@ static intptr_t TakeSample(Sil *sil, SilClass *from, int index)
   return sample;
 }
 
-static int SampleCount(Sil *sil)
+/* Appends the samples of one list to another by class ID, sharing them. */
+static void CopySamples(Sil *to, Sil *from)
 {
-  int total = 0;
-  for (int c = 0; c < sil->classCount; c++)
-    total += sil->classes[c].count;
-  return total;
+  for (int c = 0; c < from->classCount; c++)
+    for (int i = 0; i < from->classes[c].count; i++)
+    {
+      HandleShare(from->classes[c].samples[i], KIND_IMAGE);
+      AppendSample(to, from->classes[c].id, from->classes[c].samples[i]);
+    }
 }
 
 /* Cuts the list's sample rectangle with its top left at (left, top) out of img, as one plane. */
@@ -231,12 +234,7 @@ bool MergeImageLists(intptr_t handle1, intptr_t handle2)
   Sil *sil1 = SilOf(handle1), *sil2 = SilOf(handle2);
   if (!sil1 || !sil2 || sil1 == sil2 || sil1->width != sil2->width || sil1->height != sil2->height)
     return false;
-  for (int c = 0; c < sil2->classCount; c++)
-    for (int i = 0; i < sil2->classes[c].count; i++)
-    {
-      HandleShare(sil2->classes[c].samples[i], KIND_IMAGE);
-      AppendSample(sil1, sil2->classes[c].id, sil2->classes[c].samples[i]);
-    }
+  CopySamples(sil1, sil2);
   HandleRelease(handle2, KIND_LIST);
   return true;
 }
@@ -638,4 +636,726 @@ bool LoadImageList(const char *filename, intptr_t *handle)
     *handle = 0;
   }
   return ok;
+}
+
+/* ---- classifiers ---- */
+
+enum { LFPLearning, LFPSearchAll, LFPUpdating, LFPFinished, LFPInterrupted };
+
+typedef struct
+{
+  double fractionDone;
+  int state;
+  int reserved[9];
+} TMantoNotifyRec;
+
+typedef bool (*TMantoNotify)(void *pPrivate, TMantoNotifyRec notifyRec);
+
+typedef struct
+{
+  int trialNr, state, nFalsePos;
+  intptr_t searchResults;
+  int reserved[9];
+} TLrnFPNotifyRec;
+
+typedef bool (*TLrnFPNotify)(void *pPrivate, TLrnFPNotifyRec notifyRec);
+
+typedef struct
+{
+  int CLS, X, Y, ID;
+  float Conf;
+} TSResult;
+
+typedef struct
+{
+  int width, height, x, y, dimension, classCount, boundary;
+  char **ids;
+  double *templates;   /* classCount x width x height: the mean of each class's samples */
+  unsigned char *mask; /* width x height, or NULL */
+  char *excluded, *controlWord, *comment;
+  double learnResult;
+  double *centred, *norms; /* the templates less their mean over the unmasked pixels, and their norms */
+  TMantoNotify searchNotify;
+  TMantoNotifyRec searchRecord;
+} Mcf;
+
+static Mcf *McfOf(intptr_t handle)
+{
+  return HandleGet(handle, KIND_CLASSIFIER);
+}
+
+static void DestroyMcf(void *object)
+{
+  Mcf *mcf = object;
+  for (int c = 0; c < mcf->classCount; c++)
+    free(mcf->ids[c]);
+  free(mcf->ids);
+  free(mcf->templates);
+  free(mcf->mask);
+  free(mcf->excluded);
+  free(mcf->controlWord);
+  free(mcf->comment);
+  free(mcf->centred);
+  free(mcf->norms);
+  free(mcf);
+}
+
+static int Size(Mcf *mcf)
+{
+  return mcf->width * mcf->height;
+}
+
+static bool Unmasked(Mcf *mcf, int i)
+{
+  return !mcf->mask || mcf->mask[i];
+}
+
+/* Computes the centred templates and their norms. */
+static void Prepare(Mcf *mcf)
+{
+  int size = Size(mcf);
+  mcf->centred = calloc((size_t)mcf->classCount * size, sizeof(double));
+  mcf->norms = calloc(mcf->classCount, sizeof(double));
+  for (int c = 0; c < mcf->classCount; c++)
+  {
+    double *template = mcf->templates + (size_t)c * size, *centred = mcf->centred + (size_t)c * size, sum = 0;
+    int n = 0;
+    for (int i = 0; i < size; i++)
+      if (Unmasked(mcf, i))
+      {
+        sum += template[i];
+        n++;
+      }
+    for (int i = 0; i < size; i++)
+      if (Unmasked(mcf, i))
+      {
+        centred[i] = template[i] - sum / n;
+        mcf->norms[c] += centred[i] * centred[i];
+      }
+    mcf->norms[c] = sqrt(mcf->norms[c]);
+  }
+}
+
+/* The class (0-based) whose template correlates best with the patch, and its confidence. */
+static int Classify(Mcf *mcf, const double *patch, double *confidence)
+{
+  int size = Size(mcf), n = 0, best = 0;
+  double sum = 0, squares = 0;
+  for (int i = 0; i < size; i++)
+    if (Unmasked(mcf, i))
+    {
+      sum += patch[i];
+      squares += patch[i] * patch[i];
+      n++;
+    }
+  double spread = n ? sqrt(fmax(0, squares - sum * sum / n)) : 0;
+  *confidence = -1;
+  for (int c = 0; c < mcf->classCount; c++)
+  {
+    double dot = 0, *centred = mcf->centred + (size_t)c * size;
+    for (int i = 0; i < size; i++)
+      dot += patch[i] * centred[i];
+    double value = spread > 1e-9 && mcf->norms[c] > 1e-9 ? fmax(0, dot / spread / mcf->norms[c]) : 0;
+    if (value > *confidence)
+    {
+      *confidence = value;
+      best = c;
+    }
+  }
+  return best;
+}
+
+static int ClassIndexOf(Mcf *mcf, const char *classID)
+{
+  for (int c = 0; mcf && classID && c < mcf->classCount; c++)
+    if (strcmp(mcf->ids[c], classID) == 0)
+      return c + 1;
+  return -1;
+}
+
+static void SamplePatch(intptr_t sample, double *patch, int size)
+{
+  unsigned char *pixels = ImageOf(sample)->pixels;
+  for (int i = 0; i < size; i++)
+    patch[i] = pixels[i];
+}
+
+/* The share of the list's samples that the classifier puts into their own class, in percent;
+   a class the classifier lacks counts as an error. */
+static double HitRate(Mcf *mcf, Sil *sil)
+{
+  int hits = 0, total = 0;
+  double *patch = malloc(Size(mcf) * sizeof(double)), confidence;
+  for (int c = 0; c < sil->classCount; c++)
+    for (int i = 0; i < sil->classes[c].count; i++, total++)
+    {
+      SamplePatch(sil->classes[c].samples[i], patch, Size(mcf));
+      hits += strcmp(mcf->ids[Classify(mcf, patch, &confidence)], sil->classes[c].id) == 0;
+    }
+  free(patch);
+  return total ? 100.0 * hits / total : 0;
+}
+
+/* Learns one template per class, reporting each class done to notify; NULL when cancelled. */
+static intptr_t Learn(Sil *sil, const char *controlWord, int boundary, TMantoNotify notify, void *pPrivate, TMantoNotifyRec *record)
+{
+  if (!sil || !sil->classCount || !controlWord)
+    return 0;
+  Mcf *mcf = calloc(1, sizeof(Mcf));
+  *mcf = (Mcf){ sil->width, sil->height, sil->x, sil->y, sil->dimension, sil->classCount, boundary };
+  intptr_t handle = HandleAdd(KIND_CLASSIFIER, mcf, DestroyMcf);
+  int size = Size(mcf);
+  mcf->ids = calloc(sil->classCount, sizeof(char *));
+  mcf->templates = calloc((size_t)sil->classCount * size, sizeof(double));
+  CvbImage *mask = ImageOf(sil->mask);
+  if (mask)
+    mcf->mask = memcpy(malloc(size), mask->pixels, size);
+  mcf->excluded = Copy(sil->excluded);
+  mcf->controlWord = Copy(controlWord);
+  mcf->comment = Copy(NULL);
+  for (int c = 0; c < sil->classCount; c++)
+  {
+    SilClass *cls = &sil->classes[c];
+    double *template = mcf->templates + (size_t)c * size;
+    mcf->ids[c] = Copy(cls->id);
+    for (int i = 0; i < cls->count; i++)
+      for (int p = 0; p < size; p++)
+        template[p] += ImageOf(cls->samples[i])->pixels[p] / (double)cls->count;
+    record->fractionDone = (c + 1.0) / sil->classCount;
+    record->state = LFPLearning;
+    if (notify && !notify(pPrivate, *record))
+    {
+      HandleRelease(handle, KIND_CLASSIFIER);
+      return 0;
+    }
+  }
+  Prepare(mcf);
+  mcf->learnResult = HitRate(mcf, sil);
+  return handle;
+}
+
+bool CreateMCFromImageList(intptr_t sil, const char *controlWord, TMantoNotify fNotify, void *pPrivate, int boundary, intptr_t *mcf)
+{
+  TMantoNotifyRec record = { 0 };
+  *mcf = Learn(SilOf(sil), controlWord, boundary, fNotify, pPrivate, &record);
+  return *mcf != 0;
+}
+
+void ShareMC(intptr_t mcf)
+{
+  HandleShare(mcf, KIND_CLASSIFIER);
+}
+
+void ReleaseMC(intptr_t mcf)
+{
+  HandleRelease(mcf, KIND_CLASSIFIER);
+}
+
+int MCClassIDToClassIndex(intptr_t mcf, const char *classID)
+{
+  return ClassIndexOf(McfOf(mcf), classID);
+}
+
+const char *MCClassIndexToClassID(intptr_t handle, int classIndex)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf && classIndex >= 1 && classIndex <= mcf->classCount ? mcf->ids[classIndex - 1] : NULL;
+}
+
+bool MCTestCLFWithImageList(intptr_t handle, intptr_t testList, bool vote, double *errorRate)
+{
+  Mcf *mcf = McfOf(handle);
+  Sil *sil = SilOf(testList);
+  *errorRate = 0;
+  if (!mcf || !sil || !sil->classCount || sil->width != mcf->width || sil->height != mcf->height)
+    return false;
+  *errorRate = 100 - HitRate(mcf, sil);
+  return true;
+}
+
+void GetMCDimensions(intptr_t handle, int *width, int *height, int *x, int *y, int *dimension)
+{
+  Mcf *mcf = McfOf(handle);
+  *width = mcf ? mcf->width : 0;
+  *height = mcf ? mcf->height : 0;
+  *x = mcf ? mcf->x : 0;
+  *y = mcf ? mcf->y : 0;
+  *dimension = mcf ? mcf->dimension : 0;
+}
+
+int GetMCNumClasses(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->classCount : -1;
+}
+
+const char *GetMCControlword(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->controlWord : NULL;
+}
+
+void SetMCComment(intptr_t handle, const char *comment)
+{
+  Mcf *mcf = McfOf(handle);
+  if (mcf)
+    SetText(&mcf->comment, comment);
+}
+
+const char *GetMCComment(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->comment : NULL;
+}
+
+double GetMCLearnResult(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->learnResult : 0;
+}
+
+void SetMCExcludedClass(intptr_t handle, const char *classID)
+{
+  Mcf *mcf = McfOf(handle);
+  if (mcf)
+    SetText(&mcf->excluded, classID);
+}
+
+const char *GetMCExcludedClass(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->excluded : NULL;
+}
+
+int GetMCBoundaryType(intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  return mcf ? mcf->boundary : -1;
+}
+
+void SetMCSearchCallback(intptr_t handle, TMantoNotifyRec *notifyData, TMantoNotify fNotify)
+{
+  Mcf *mcf = McfOf(handle);
+  if (mcf)
+  {
+    mcf->searchRecord = *notifyData;
+    mcf->searchNotify = fNotify;
+  }
+}
+
+bool StoreMC(const char *filename, intptr_t handle)
+{
+  Mcf *mcf = McfOf(handle);
+  FILE *file = mcf && filename ? fopen(filename, "wb") : NULL;
+  if (!file)
+    return false;
+  int head[] = { MC_VERSION, mcf->width, mcf->height, mcf->x, mcf->y, mcf->dimension, mcf->classCount, mcf->boundary, mcf->mask != NULL };
+  bool ok = Write(file, "MantoMCF", 8) && Write(file, head, sizeof head) && Write(file, &mcf->learnResult, sizeof(double)) && WriteText(file, mcf->excluded) && WriteText(file, mcf->controlWord) && WriteText(file, mcf->comment) && (!mcf->mask || Write(file, mcf->mask, Size(mcf)));
+  for (int c = 0; ok && c < mcf->classCount; c++)
+    ok = WriteText(file, mcf->ids[c]) && Write(file, mcf->templates + (size_t)c * Size(mcf), Size(mcf) * sizeof(double));
+  return fclose(file) == 0 && ok;
+}
+
+bool LoadMC(const char *filename, intptr_t *handle)
+{
+  int head[9];
+  *handle = 0;
+  FILE *file = OpenTagged(filename, "MantoMCF", MC_VERSION, &head[0]);
+  if (!file)
+    return false;
+  bool ok = Read(file, head + 1, sizeof head - sizeof(int)) && head[1] >= 1 && head[2] >= 1 && head[6] >= 1 && (size_t)head[1] * head[2] * head[6] <= 1 << 26;
+  Mcf *mcf = calloc(1, sizeof(Mcf));
+  *mcf = (Mcf){ head[1], head[2], head[3], head[4], head[5], 0, head[7] };
+  *handle = HandleAdd(KIND_CLASSIFIER, mcf, DestroyMcf);
+  if (ok)
+  {
+    mcf->ids = calloc(head[6], sizeof(char *));
+    mcf->templates = malloc((size_t)head[6] * Size(mcf) * sizeof(double));
+    ok = Read(file, &mcf->learnResult, sizeof(double)) && (mcf->excluded = ReadText(file)) && (mcf->controlWord = ReadText(file)) && (mcf->comment = ReadText(file)) && (!head[8] || Read(file, mcf->mask = malloc(Size(mcf)), Size(mcf)));
+  }
+  for (; ok && mcf->classCount < head[6]; mcf->classCount++)
+    ok = (mcf->ids[mcf->classCount] = ReadText(file)) && Read(file, mcf->templates + (size_t)mcf->classCount * Size(mcf), Size(mcf) * sizeof(double));
+  fclose(file);
+  if (ok)
+    Prepare(mcf);
+  else
+  {
+    HandleRelease(*handle, KIND_CLASSIFIER);
+    *handle = 0;
+  }
+  return ok;
+}
+
+/* ---- searches ---- */
+
+/* The best class (0-based, -1 for none: the excluded class won) and its confidence at every
+   candidate position, row after row, of a region. */
+typedef struct
+{
+  int left, top, columns, rows;
+  int *classes;
+  double *confidences;
+} Map;
+
+/* Fills the map of a region; 1 when done, 0 when the region has no candidate position, -1 when
+   notify cancelled. */
+static int Scan(Mcf *mcf, CvbImage *image, int left, int top, int right, int bottom, TMantoNotify notify, TMantoNotifyRec *record, Map *map)
+{
+  int fromX = left > mcf->x ? left : mcf->x, toX = image->width - mcf->width + mcf->x;
+  int fromY = top > mcf->y ? top : mcf->y, toY = image->height - mcf->height + mcf->y;
+  *map = (Map){ fromX, fromY, (right < toX ? right : toX) - fromX + 1, (bottom < toY ? bottom : toY) - fromY + 1 };
+  if (map->columns < 1 || map->rows < 1)
+    return 0;
+  map->classes = malloc((size_t)map->columns * map->rows * sizeof(int));
+  map->confidences = malloc((size_t)map->columns * map->rows * sizeof(double));
+  double *patch = malloc(Size(mcf) * sizeof(double));
+  int excluded = ClassIndexOf(mcf, mcf->excluded) - 1;
+  for (int row = 0; row < map->rows; row++)
+  {
+    for (int column = 0; column < map->columns; column++)
+    {
+      int at = row * map->columns + column, sampleLeft = fromX + column - mcf->x, sampleTop = fromY + row - mcf->y;
+      for (int y = 0; y < mcf->height; y++)
+        for (int x = 0; x < mcf->width; x++)
+          patch[y * mcf->width + x] = ImageGray(image, sampleLeft + x, sampleTop + y);
+      map->classes[at] = Classify(mcf, patch, &map->confidences[at]);
+      if (map->classes[at] == excluded)
+        map->classes[at] = -1;
+    }
+    record->fractionDone = (row + 1.0) / map->rows;
+    record->state = LFPSearchAll;
+    if (notify && !notify(NULL, *record))
+    {
+      free(patch);
+      free(map->classes);
+      free(map->confidences);
+      return -1;
+    }
+  }
+  free(patch);
+  return 1;
+}
+
+static void FreeMap(Map *map)
+{
+  free(map->classes);
+  free(map->confidences);
+}
+
+/* Scans with the classifier's own search callback. */
+static int ScanWithCallback(Mcf *mcf, CvbImage *image, int left, int top, int right, int bottom, Map *map)
+{
+  if (!mcf || !image)
+    return 0;
+  return Scan(mcf, image, left, top, right, bottom, mcf->searchNotify, &mcf->searchRecord, map);
+}
+
+bool MCSearch(intptr_t handle, intptr_t img, int left, int top, int right, int bottom, bool vote, bool dotSensitivity, bool createResultImage, double *xPos, double *yPos, double *quality, char *classID, intptr_t *resultImage)
+{
+  Mcf *mcf = McfOf(handle);
+  CvbImage *image = ImageOf(img), *result;
+  Map map;
+  int best = -1;
+  *xPos = *yPos = *quality = 0;
+  *classID = 0;
+  *resultImage = 0;
+  if (ScanWithCallback(mcf, image, left, top, right, bottom, &map) != 1)
+    return false;
+  for (int at = 0; at < map.columns * map.rows; at++)
+    if (map.classes[at] >= 0 && (best < 0 || map.confidences[at] > map.confidences[best]))
+      best = at;
+  if (best >= 0)
+  {
+    int x = map.left + best % map.columns, y = map.top + best / map.columns, cls = map.classes[best];
+    *xPos = x;
+    *yPos = y;
+    *quality = map.confidences[best];
+    snprintf(classID, 256, "%s", mcf->ids[cls]);
+    if (createResultImage)
+    {
+      *resultImage = NewImage(image->width, image->height, 1, &result);
+      for (int py = 0; py < image->height; py++)
+        for (int px = 0; px < image->width; px++)
+          *ImagePixel(result, 0, px, py) = (unsigned char)ImageGray(image, px, py);
+      for (int ty = 0; ty < mcf->height; ty++)
+        for (int tx = 0; tx < mcf->width; tx++)
+          *ImagePixel(result, 0, x - mcf->x + tx, y - mcf->y + ty) = (unsigned char)lround(mcf->templates[(size_t)cls * Size(mcf) + ty * mcf->width + tx]);
+    }
+  }
+  FreeMap(&map);
+  return best >= 0;
+}
+
+/* ---- result sets ---- */
+
+/* The visible results come first, the retracted ones after them. */
+typedef struct
+{
+  int count, retracted;
+  TSResult *items;
+} Results;
+
+static Results *ResultsOf(intptr_t handle)
+{
+  return HandleGet(handle, KIND_RESULTS);
+}
+
+static void DestroyResults(void *object)
+{
+  free(((Results *)object)->items);
+  free(object);
+}
+
+/* Orders by falling confidence, or by rising X * weights[0] + Y * weights[1]; then by position. */
+static int Compare(const void *first, const void *second, void *weights)
+{
+  const TSResult *a = first, *b = second;
+  const double *w = weights;
+  double key = w ? (a->X * w[0] + a->Y * w[1]) - (b->X * w[0] + b->Y * w[1]) : (double)b->Conf - a->Conf;
+  if (key != 0)
+    return key < 0 ? -1 : 1;
+  return a->Y != b->Y ? a->Y - b->Y : a->X - b->X;
+}
+
+/* Keeps, in the given order, each result that lies no closer than sqrt(squared) to a kept one,
+   at most maxCount; returns how many are kept. */
+static int Thin(TSResult *items, int count, double squared, int maxCount)
+{
+  int kept = 0;
+  for (int i = 0; i < count && kept < maxCount; i++)
+  {
+    bool far = true;
+    for (int k = 0; far && k < kept; k++)
+    {
+      double dx = items[i].X - items[k].X, dy = items[i].Y - items[k].Y;
+      far = dx * dx + dy * dy >= squared;
+    }
+    if (far)
+      items[kept++] = items[i];
+  }
+  return kept;
+}
+
+/* Sorts the matches by confidence and thins them into a new result set; 0 when none is left. */
+static intptr_t NewResults(TSResult *items, int count, double squared, int maxCount)
+{
+  qsort_r(items, count, sizeof(TSResult), Compare, NULL);
+  count = Thin(items, count, squared, maxCount);
+  if (count <= 0)
+  {
+    free(items);
+    return 0;
+  }
+  Results *results = malloc(sizeof(Results));
+  *results = (Results){ count, 0, items };
+  return HandleAdd(KIND_RESULTS, results, DestroyResults);
+}
+
+/* The matches of a map that reach the threshold. */
+static intptr_t SearchMap(Map *map, double threshold, int searchID, int granularity, int maxCount)
+{
+  TSResult *items = malloc((size_t)map->columns * map->rows * sizeof(TSResult));
+  int count = 0;
+  for (int at = 0; at < map->columns * map->rows; at++)
+    if (map->classes[at] >= 0 && map->confidences[at] >= threshold)
+      items[count++] = (TSResult){ map->classes[at] + 1, map->left + at % map->columns, map->top + at / map->columns, searchID, (float)map->confidences[at] };
+  return NewResults(items, count, (double)granularity * granularity, maxCount);
+}
+
+bool MCSearchAllEx(intptr_t handle, intptr_t img, int left, int top, int right, int bottom, bool vote, bool dotSensitivity, int maxCount, double threshold, int searchID, int granularity, intptr_t *results)
+{
+  Map map;
+  *results = 0;
+  if (ScanWithCallback(McfOf(handle), ImageOf(img), left, top, right, bottom, &map) != 1)
+    return false;
+  *results = SearchMap(&map, threshold, searchID, granularity, maxCount);
+  FreeMap(&map);
+  return *results != 0;
+}
+
+bool MCSearchAll(intptr_t handle, intptr_t img, int left, int top, int right, int bottom, bool vote, bool dotSensitivity, int maxCount, double threshold, int searchID, intptr_t *results)
+{
+  Mcf *mcf = McfOf(handle);
+  int granularity = mcf ? (mcf->width < mcf->height ? mcf->width : mcf->height) / 2 : 0;
+  return MCSearchAllEx(handle, img, left, top, right, bottom, vote, dotSensitivity, maxCount, threshold, searchID, granularity, results);
+}
+
+int MCReadToken(intptr_t handle, intptr_t img, int left, int top, int right, int bottom, bool vote, bool pointSensity, int maxCount, double threshold, int searchID, int xAdvance, int yAdvance, int radius, intptr_t *results)
+{
+  Map map;
+  *results = 0;
+  if (xAdvance < 1 || yAdvance < 1 || ScanWithCallback(McfOf(handle), ImageOf(img), left, top, right, bottom, &map) != 1)
+    return false;
+  /* cells of xAdvance x yAdvance positions from the region's top left, each with its best match */
+  int cellColumns = (map.left - left + map.columns - 1) / xAdvance + 1, cellRows = (map.top - top + map.rows - 1) / yAdvance + 1;
+  int *best = malloc((size_t)cellColumns * cellRows * sizeof(int)), count = 0;
+  for (int cell = 0; cell < cellColumns * cellRows; cell++)
+    best[cell] = -1;
+  for (int at = 0; at < map.columns * map.rows; at++)
+  {
+    int cell = (map.top + at / map.columns - top) / yAdvance * cellColumns + (map.left + at % map.columns - left) / xAdvance;
+    if (map.classes[at] >= 0 && (best[cell] < 0 || map.confidences[at] > map.confidences[best[cell]]))
+      best[cell] = at;
+  }
+  TSResult *items = malloc((size_t)cellColumns * cellRows * sizeof(TSResult));
+  for (int cell = 0; cell < cellColumns * cellRows; cell++)
+  {
+    int at = best[cell];
+    if (at >= 0 && map.confidences[at] >= threshold)
+      items[count++] = (TSResult){ map.classes[at] + 1, map.left + at % map.columns, map.top + at / map.columns, searchID, (float)map.confidences[at] };
+  }
+  free(best);
+  FreeMap(&map);
+  *results = NewResults(items, count, (double)radius * radius, maxCount);
+  return *results != 0;
+}
+
+bool MCReleaseResults(intptr_t results)
+{
+  return HandleRelease(results, KIND_RESULTS);
+}
+
+int MCSearchResultsCount(intptr_t handle)
+{
+  Results *results = ResultsOf(handle);
+  return results ? results->count : -1;
+}
+
+TSResult *MCSearchResult(intptr_t handle, int index)
+{
+  Results *results = ResultsOf(handle);
+  return results && index >= 0 && index < results->count ? &results->items[index] : NULL;
+}
+
+int MCSearchResultRef(intptr_t handle, int index, TSResult *result)
+{
+  TSResult *found = MCSearchResult(handle, index);
+  *result = found ? *found : (TSResult){ 0 };
+  return found != NULL;
+}
+
+bool MCRetractSearchResult(intptr_t handle, int index)
+{
+  Results *results = ResultsOf(handle);
+  TSResult *found = MCSearchResult(handle, index);
+  if (!found)
+    return false;
+  TSResult retracted = *found;
+  memmove(found, found + 1, (results->count - index - 1) * sizeof(TSResult));
+  results->items[--results->count] = retracted;
+  results->retracted++;
+  return true;
+}
+
+bool MCSortResultsByConfidence(intptr_t handle)
+{
+  Results *results = ResultsOf(handle);
+  if (!results)
+    return false;
+  results->count += results->retracted;
+  results->retracted = 0;
+  qsort_r(results->items, results->count, sizeof(TSResult), Compare, NULL);
+  return true;
+}
+
+bool MCSortResultsByPosition(intptr_t handle, double x, double y)
+{
+  Results *results = ResultsOf(handle);
+  double weights[2] = { x, y };
+  if (results)
+    qsort_r(results->items, results->count, sizeof(TSResult), Compare, weights);
+  return results != NULL;
+}
+
+int MCTruncateResults(intptr_t handle, int n)
+{
+  Results *results = ResultsOf(handle);
+  if (!results || n < 0)
+    return false;
+  results->count = n < results->count ? n : results->count;
+  results->retracted = 0;
+  return true;
+}
+
+int MCAppendResults(intptr_t *handle1, intptr_t handle2)
+{
+  Results *first = ResultsOf(*handle1), *second = ResultsOf(handle2);
+  if ((*handle1 && !first) || !second || first == second)
+    return false;
+  int count = (first ? first->count : 0) + second->count;
+  Results *joined = malloc(sizeof(Results));
+  *joined = (Results){ count, 0, malloc((count ? count : 1) * sizeof(TSResult)) };
+  if (first)
+    memcpy(joined->items, first->items, first->count * sizeof(TSResult));
+  memcpy(joined->items + count - second->count, second->items, second->count * sizeof(TSResult));
+  HandleRelease(*handle1, KIND_RESULTS);
+  HandleRelease(handle2, KIND_RESULTS);
+  *handle1 = HandleAdd(KIND_RESULTS, joined, DestroyResults);
+  return true;
+}
+
+bool MCSeparateResults(intptr_t handle, int separation)
+{
+  Results *results = ResultsOf(handle);
+  if (!MCSortResultsByConfidence(handle))
+    return false;
+  results->count = Thin(results->items, results->count, (double)separation * separation + 1, INT_MAX);
+  return true;
+}
+
+/* ---- counter examples ---- */
+
+int MCFindCounterExamples(intptr_t handle, intptr_t img, int left, int top, int right, int bottom, int nCEPT, const char *controlWord, int boundary, TMantoNotify fNotifyLearn, TMantoNotifyRec *notifyDataLearn, TLrnFPNotify notifyTrial, TLrnFPNotifyRec *notifyDataTrial, TMantoNotify fNotifySearch, TMantoNotifyRec *notifySearchData, double searchThreshold, int searchGranularity, bool searchVote, bool searchPointSense, int searchSeparation, intptr_t *mcf)
+{
+  Sil *sil = SilOf(handle);
+  CvbImage *image = ImageOf(img);
+  intptr_t copyHandle, learned = 0;
+  *mcf = 0;
+  if (!sil || !image || !sil->classCount || !controlWord)
+    return false;
+  /* the samples go into a copy, which the false positives join under the excluded class */
+  Sil *copy = NewSil(sil, &copyHandle);
+  if (Empty(copy->excluded))
+    SetText(&copy->excluded, "*");
+  CopySamples(copy, sil);
+  bool going = true, finished = false;
+  for (int trial = 0; going && !finished && trial < nCEPT; trial++)
+  {
+    HandleRelease(learned, KIND_CLASSIFIER);
+    learned = Learn(copy, controlWord, boundary, fNotifyLearn, NULL, notifyDataLearn);
+    Map map;
+    int scanned = learned ? Scan(McfOf(learned), image, left, top, right, bottom, fNotifySearch, notifySearchData, &map) : -1;
+    intptr_t found = 0;
+    if ((going = scanned >= 0) && scanned)
+    {
+      found = SearchMap(&map, searchThreshold, 0, searchGranularity, INT_MAX);
+      FreeMap(&map);
+      if (found && searchSeparation)
+        MCSeparateResults(found, searchSeparation);
+    }
+    Results *results = ResultsOf(found);
+    int falsePositives = results ? results->count : 0;
+    finished = !falsePositives || trial == nCEPT - 1;
+    if (going)
+    {
+      notifyDataTrial->trialNr = trial;
+      notifyDataTrial->state = finished ? LFPFinished : LFPUpdating;
+      notifyDataTrial->nFalsePos = falsePositives;
+      notifyDataTrial->searchResults = found;
+      going = !notifyTrial || notifyTrial(NULL, *notifyDataTrial);
+    }
+    for (int i = 0; going && !finished && i < falsePositives; i++)
+      AppendSample(copy, copy->excluded, CutSample(copy, image, results->items[i].X - copy->x, results->items[i].Y - copy->y));
+    MCReleaseResults(found);
+    notifyDataTrial->searchResults = 0;
+  }
+  HandleRelease(copyHandle, KIND_LIST);
+  if (!going)
+  {
+    notifyDataTrial->state = LFPInterrupted;
+    HandleRelease(learned, KIND_CLASSIFIER);
+    learned = 0;
+  }
+  *mcf = learned;
+  return learned != 0;
 }
