@@ -19,6 +19,7 @@ namespace Cvb
         #region [Custom Types]
 
         // MantoOBJ class: base class for handle operators of derived types
+        [StructLayout(LayoutKind.Sequential)]
         public abstract class MantoOBJ
         {
             /// <summary>
@@ -168,6 +169,7 @@ namespace Cvb
             }
         }
 
+        [StructLayout(LayoutKind.Sequential)]
         public class SEARCHRESULTS : MantoOBJ
         {
             public SEARCHRESULTS(int handle)
