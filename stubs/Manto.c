@@ -71,13 +71,14 @@ static void DestroySil(void *object)
   free(sil);
 }
 
-/* A new empty list with the settings of another. */
+/* A new empty list, made in memory, with the settings of another. */
 static Sil *NewSil(const Sil *settings, intptr_t *handle)
 {
   Sil *sil = malloc(sizeof(Sil));
   *sil = *settings;
   sil->name = Copy(settings->name);
   sil->excluded = Copy(settings->excluded);
+  sil->version = SIL_VERSION;
   HandleShare(sil->mask, KIND_IMAGE);
   sil->classCount = 0;
   sil->classes = NULL;
