@@ -797,7 +797,7 @@ static double HitRate(Mcf *mcf, Sil *sil)
   return total ? 100.0 * hits / total : 0;
 }
 
-/* Learns one template per class, reporting each class done to notify; NULL when cancelled. */
+/* Learns one template per class, reporting each class done to notify; 0 when cancelled. */
 static intptr_t Learn(Sil *sil, const char *controlWord, int boundary, TMantoNotify notify, void *pPrivate, TMantoNotifyRec *record)
 {
   if (!sil || !sil->classCount || !controlWord)
@@ -998,6 +998,12 @@ typedef struct
   double *confidences;
 } Map;
 
+static void FreeMap(Map *map)
+{
+  free(map->classes);
+  free(map->confidences);
+}
+
 /* Fills the map of a region; 1 when done, 0 when the region has no candidate position, -1 when
    notify cancelled. */
 static int Scan(Mcf *mcf, CvbImage *image, int left, int top, int right, int bottom, TMantoNotify notify, TMantoNotifyRec *record, Map *map)
@@ -1028,19 +1034,12 @@ static int Scan(Mcf *mcf, CvbImage *image, int left, int top, int right, int bot
     if (notify && !notify(NULL, *record))
     {
       free(patch);
-      free(map->classes);
-      free(map->confidences);
+      FreeMap(map);
       return -1;
     }
   }
   free(patch);
   return 1;
-}
-
-static void FreeMap(Map *map)
-{
-  free(map->classes);
-  free(map->confidences);
 }
 
 /* Scans with the classifier's own search callback. */
