@@ -1015,31 +1015,33 @@ static int Scan(Mcf *mcf, CvbImage *image, int left, int top, int right, int bot
     return 0;
   map->classes = malloc((size_t)map->columns * map->rows * sizeof(int));
   map->confidences = malloc((size_t)map->columns * map->rows * sizeof(double));
-  double *patch = malloc(Size(mcf) * sizeof(double));
+  double *patch = malloc(Size(mcf) * sizeof(double)), *gray = malloc((size_t)image->width * image->height * sizeof(double));
+  for (int y = 0; y < image->height; y++)
+    for (int x = 0; x < image->width; x++)
+      gray[y * image->width + x] = ImageGray(image, x, y);
   int excluded = ClassIndexOf(mcf, mcf->excluded) - 1;
-  for (int row = 0; row < map->rows; row++)
+  bool going = true;
+  for (int row = 0; going && row < map->rows; row++)
   {
     for (int column = 0; column < map->columns; column++)
     {
       int at = row * map->columns + column, sampleLeft = fromX + column - mcf->x, sampleTop = fromY + row - mcf->y;
       for (int y = 0; y < mcf->height; y++)
         for (int x = 0; x < mcf->width; x++)
-          patch[y * mcf->width + x] = ImageGray(image, sampleLeft + x, sampleTop + y);
+          patch[y * mcf->width + x] = gray[(sampleTop + y) * image->width + sampleLeft + x];
       map->classes[at] = Classify(mcf, patch, &map->confidences[at]);
       if (map->classes[at] == excluded)
         map->classes[at] = -1;
     }
     record->fractionDone = (row + 1.0) / map->rows;
     record->state = LFPSearchAll;
-    if (notify && !notify(NULL, *record))
-    {
-      free(patch);
-      FreeMap(map);
-      return -1;
-    }
+    going = !notify || notify(NULL, *record);
   }
   free(patch);
-  return 1;
+  free(gray);
+  if (!going)
+    FreeMap(map);
+  return going ? 1 : -1;
 }
 
 /* Scans with the classifier's own search callback. */
