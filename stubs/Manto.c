@@ -820,8 +820,11 @@ static intptr_t Learn(Sil *sil, const char *controlWord, int boundary, TMantoNot
     double *template = mcf->templates + (size_t)c * size;
     mcf->ids[c] = Copy(cls->id);
     for (int i = 0; i < cls->count; i++)
+    {
+      unsigned char *pixels = ImageOf(cls->samples[i])->pixels;
       for (int p = 0; p < size; p++)
-        template[p] += ImageOf(cls->samples[i])->pixels[p] / (double)cls->count;
+        template[p] += pixels[p] / (double)cls->count;
+    }
     record->fractionDone = (c + 1.0) / sil->classCount;
     record->state = LFPLearning;
     if (notify && !notify(pPrivate, *record))
