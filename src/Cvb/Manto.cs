@@ -232,6 +232,9 @@ namespace Cvb
         #region Manto.Search - SEARCH COMMANDS
         public static class Search
         {
+            // the search callback of each classifier, kept referenced while native code may call it
+            private static readonly System.Collections.Concurrent.ConcurrentDictionary<IntPtr, TMantoNotify> searchCallbacks = new System.Collections.Concurrent.ConcurrentDictionary<IntPtr, TMantoNotify>();
+
             // SEARCH COMMANDS 
             /// <summary>
             /// Create a Manto Classifier File from a List of Images using the given control word and
@@ -468,10 +471,10 @@ namespace Cvb
                 bool success = Evtetix.Cvb.MantoLib.MCSearch((IntPtr)mcf, (IntPtr)img, left, top, right, bottom, vote, dotSensitivity, createResultImage,
                                 out xPos, out yPos, out quality, classBuffer, out handle);
                 classID = classBuffer.ToString();
-                // Unlike the plain overload, this overload does not fall back to img. On success
-                // it wraps whatever handle was returned, and on failure it yields null.
+                // As in the plain overload, img stands in when no image was created; it is shared so
+                // that disposing the wrapper gives back only its own reference. Null on failure.
                 if (success)
-                    resultImage = new SharedImg(handle, false);
+                    resultImage = (handle != IntPtr.Zero) ? new SharedImg(handle, false) : new SharedImg((IntPtr)img);
                 else
                     resultImage = null;
                 return success;
@@ -745,9 +748,9 @@ namespace Cvb
             /// <param name="fNotify">The callback called periodically when searching</param>
             public static void SetMCSearchCallback(MCF mcf, ref TMantoNotifyRec notifyData, TMantoNotify fNotify)
             {
-                // The delegate is handed to native code that calls it later during searches. The
-                // caller must keep the delegate object referenced for as long as the classifier
-                // may use it, or the garbage collector may collect it.
+                // The delegate is handed to native code that calls it later during searches, so it
+                // stays referenced here until another callback is set for the classifier.
+                searchCallbacks[(IntPtr)mcf] = fNotify;
                 Evtetix.Cvb.MantoLib.SetMCSearchCallback((IntPtr)mcf, ref notifyData, fNotify);
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Cvb;
 using Xunit;
 using static Cvb.Manto;
@@ -139,6 +140,10 @@ namespace MantoTests
       Assert.Equal((25.0, 7.0, "L"), (x, y, classID));
       Assert.True(quality > 0.9 && quality < 1);
       Assert.Equal((IntPtr)scene, (IntPtr)same);
+      Assert.True(Search.MCSearch(mcf, scene, 20, 0, 45, 14, false, false, false, out x, out y, out quality, out classID, out SharedImg sharedSame));
+      Assert.Equal((IntPtr)scene, (IntPtr)sharedSame);
+      sharedSame.Dispose();
+      Assert.Equal(40, Image.GetPixel(scene, 0, 24, 6));
 
       Assert.True(Search.MCSearch(mcf, scene, 20, 0, 45, 14, false, false, true, out x, out y, out quality, out classID, out SharedImg pasted));
       using (pasted)
@@ -236,7 +241,31 @@ namespace MantoTests
       Assert.True(Search.MCSearch(mcf, Scene, 0, 0, 59, 14, false, false, false, out _, out _, out _, out _, out Image.IMG _));
       GC.KeepAlive(notify);
       GC.KeepAlive(stop);
+
+      // a callback that only the classifier refers to still answers after collections
+      var rows = new List<double>();
+      CollectRows(mcf, rows);
+      SIL sil = Samples();
+      for (int i = 0; i < 300; i++)
+      {
+        Teach.ImageListEnumerate(sil, null, (data, img, id) => i >= 0, IntPtr.Zero);
+        if (i % 50 == 0)
+        {
+          GC.Collect();
+          GC.WaitForPendingFinalizers();
+        }
+      }
+      Assert.True(Search.MCSearch(mcf, Scene, 0, 0, 59, 14, false, false, false, out _, out _, out _, out _, out Image.IMG _));
+      Assert.Equal(9, rows.Count);
+      Teach.ReleaseImageList(sil);
       Search.ReleaseMC(mcf);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static void CollectRows(MCF mcf, List<double> rows)
+    {
+      var rec = new TMantoNotifyRec();
+      Search.SetMCSearchCallback(mcf, ref rec, (data, r) => { rows.Add(r.FractionDone); return true; });
     }
 
     [Fact]
