@@ -11,7 +11,7 @@ namespace Evtetix.Cvb {
         public const string MANTOLIB = "Manto";
         
         /// <summary>
-        /// The library to call for the image list library.
+        /// The library to call for CenterOfWeight and BlackBox.
         /// </summary>
         public const string MANTOMNISTLIB = "mantoMNIST";
         
@@ -208,7 +208,7 @@ namespace Evtetix.Cvb {
         /// </returns>
         [DllImport(MANTOLIB)]
         [return: MarshalAs(UnmanagedType.U1)]
-        public static extern bool MCTestCLFWithImageList(IntPtr mcf, System.IntPtr testList, [MarshalAs(UnmanagedType.U1)] bool vote, out double errorRate);
+        public static extern bool MCTestCLFWithImageList(IntPtr mcf, IntPtr testList, [MarshalAs(UnmanagedType.U1)] bool vote, out double errorRate);
         
         /// <summary>
         /// Retrieves some information about a given handler computing subsystem
@@ -410,7 +410,7 @@ namespace Evtetix.Cvb {
         /// </returns>
         [DllImport(MANTOLIB)]
         [return: MarshalAs(UnmanagedType.U1)]
-        public static extern bool MCSearchAllEx(IntPtr mcf, IntPtr img, int left, int top, int right, int bottom, [MarshalAs(UnmanagedType.U1)] bool vote, [MarshalAs(UnmanagedType.U1)] bool DotSensitivity, int maxCount, double threshold, int searchID, int granularity, out IntPtr results);
+        public static extern bool MCSearchAllEx(IntPtr mcf, IntPtr img, int left, int top, int right, int bottom, [MarshalAs(UnmanagedType.U1)] bool vote, [MarshalAs(UnmanagedType.U1)] bool dotSensitivity, int maxCount, double threshold, int searchID, int granularity, out IntPtr results);
         
         /// <summary>
         /// Set callback function.
