@@ -83,7 +83,7 @@ namespace Cvb
 
     protected override void Dispose(bool disposing)
     {
-      if (!(this.Disposed))
+      if (!this.Disposed)
       {
         Image.ReleaseImage((Image.IMG)this.handle_); this.handle_ = IntPtr.Zero;
       }

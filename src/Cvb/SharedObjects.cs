@@ -66,7 +66,7 @@ namespace Cvb
     {
       // The Disposed check keeps a second Dispose call or a finalizer run from releasing the image
       // list twice and dropping someone else's reference.
-      if (!(this.Disposed))
+      if (!this.Disposed)
       {
         // The native handle is released before base.Dispose runs, and the field is zeroed so that
         // a later Handle read or cast yields a null handle rather than a released one.
@@ -145,7 +145,7 @@ namespace Cvb
     /// </param>
     protected override void Dispose(bool disposing)
     {
-      if (!(this.Disposed))
+      if (!this.Disposed)
       {
         // Same order as the image-list wrapper: release the native classifier, zero the field,
         // then let the base class mark the instance disposed, so this release happens at most once
@@ -188,7 +188,7 @@ namespace Cvb
     /// </param>
     protected override void Dispose(bool disposing)
     {
-      if (!(this.Disposed))
+      if (!this.Disposed)
       {
         // Search results are released just like the other wrappers, yet this class never adds a
         // reference of its own, so this call consumes the one reference the handle arrived with.
